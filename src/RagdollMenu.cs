@@ -240,6 +240,7 @@ public class RagdollMenu : MonoBehaviour
         {
             Timing.StartProcess(DoDance_0());
         }
+        MusicManager.Instance.MenuHasOccuredOnce = true;
     }
 
     // Update is called once per frame

@@ -182,9 +182,8 @@ namespace Assets.Scripts
 
         public static void DeleteSaveData()
         {
-            // Sized as level count plus the header; for 30 levels that is 31 lines. ErrorCheck
-            // requires at least MaxLevelCount lines.
-            SaveData = new string[Enumerable.Count(LevelManager.Levels) + 1];
+            // Sized MaxLevelCount, as Load sizes a new file, so ErrorCheck passes.
+            SaveData = new string[MaxLevelCount];
             SaveData[0] = "JumpGameSaveData";
             for (int i = 1; i < SaveData.Length; i++)
             {

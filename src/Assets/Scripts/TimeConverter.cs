@@ -7,7 +7,7 @@ namespace Assets.Scripts
             // Example: 125430 ms gives "02:05:43"; the last field is hundredths, truncated.
             int minutes = (int)(ms / 1000f / 60f);
             int seconds = (int)(ms / 1000f) % 60;
-            int milliseconds = (int)(((ms / 1000f) - (int)(ms / 1000f)) * 100f);
+            int milliseconds = (ms % 1000) / 10;
 
             return string.Format("{0:00}:{1:00}:{2:00}", minutes, seconds, milliseconds);
         }

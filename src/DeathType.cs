@@ -1,0 +1,5 @@
+public enum DeathType
+{
+    Spikes,
+    Stalagmite
+}

@@ -1,0 +1,6 @@
+public enum VoiceType
+{
+    Silence,
+    ImpaleNonLethal,
+    ImpaleLethal
+}
