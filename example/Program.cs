@@ -36,8 +36,6 @@ static class Program
         ragdoll.Head = BodyPart(ragdollObject, "Head", 2.2f);
         ragdoll.Hips = BodyPart(ragdollObject, "Hips", 1f);
         ragdoll.Head.AddComponent<PlayerCriticalBodyPart>();
-        Engine.Set(ragdoll, "BloodPrefab", bloodPrefab);
-        Engine.Set(ragdoll, "CollisionSpeedVsVolume", AnimationCurve.Linear(0f, 0f, 10f, 1f));
         player.Ragdoll = ragdoll;
         player.CenterRigidBody = playerRoot.GetComponent<Rigidbody>();
         Engine.Set(player, "BloodPrefab", bloodPrefab);
@@ -61,9 +59,10 @@ static class Program
         playerRoot.SetActive(true);
         spikesObject.SetActive(true);
 
+        var image = fadeImage.GetComponent<Image>();
         ScreenFader.Instance.FadeIn(0.5f);
         Step(1f);
-        Console.WriteLine(string.Format("The level fades in: alpha {0:0.00}", fadeImage.GetComponent<Image>().color.a));
+        Console.WriteLine(string.Format("The level fades in: alpha {0:0.00}", image.color.a));
 
         Console.WriteLine("The player falls onto the spikes.");
         player.CenterRigidBody.velocity = new Vector3(0f, -6f, 0f);
@@ -71,7 +70,6 @@ static class Program
         Console.WriteLine("Alive: " + player.Alive + "; side collider active: " + sideCollider.activeSelf);
 
         // Game over after 2.5 s, then a fade of 1 s.
-        var image = fadeImage.GetComponent<Image>();
         for (float time = 0.5f; time <= 4f; time += 0.5f)
         {
             Step(0.5f);
