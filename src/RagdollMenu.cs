@@ -410,8 +410,7 @@ public class RagdollMenu : MonoBehaviour
         {
             timeElapsed += Time.deltaTime;
 
-            // The intro always lasts exactly one bar. Its length is set by this division.
-            progress = timeElapsed / (MusicBarTime);
+            progress = timeElapsed / (D0_DurationMusicBars * MusicBarTime);
 
             // These are absolute Start-to-End lerps, so the intro snaps the targets to the D0
             // Start pose on its first frame.

@@ -50,7 +50,7 @@ public class Spikes : MonoBehaviour
         foreach (var col in ImpaledColliders)
         {
             // A player root is steered through its main Player rigidbody; anything else through
-            // the collider's own rigidbody, which must exist.
+            // the rigidbody that the collider is attached to, which must exist.
             var player = col.transform.root.GetComponentInChildren<Player>();
             if (player != null)
             {
@@ -59,7 +59,7 @@ public class Spikes : MonoBehaviour
             }
             else
             {
-                var rb = col.GetComponent<Rigidbody>();
+                var rb = col.attachedRigidbody;
                 rb.velocity = new Vector3(rb.velocity.x * spikeInverseUp.x, rb.velocity.y * spikeInverseUp.y, rb.velocity.z);
             }
         }
@@ -134,7 +134,7 @@ public class Spikes : MonoBehaviour
         }
         else if (isRagdoll)
         {
-            var velocity = col.GetComponent<Rigidbody>().velocity;
+            var velocity = col.attachedRigidbody.velocity;
 
             // Check, play sound
             var impactSpeed = velocity.magnitude;

@@ -58,7 +58,7 @@ public class SpringTrap : MonoBehaviour
         if (!SpringReleased)
         {
             SpringReleased = true;
-            var rb = col.collider.GetComponent<Rigidbody>();
+            var rb = col.collider.attachedRigidbody;
 
             // Get Player Rigid Body if hits Player
             var player = col.collider.transform.root.GetComponentInChildren<Player>();

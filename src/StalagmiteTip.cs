@@ -66,7 +66,7 @@ public class StalagmiteTip : MonoBehaviour
 
         // Hard set to 0 y velocity, since player rb velocity propogates downward when player is crushed against the floor
         if(_impaledPlayer != null)
-                _impaledPlayer.Ragdoll.Chest.GetComponent<Rigidbody>().velocity = new Vector3(0f, _impaledPlayer.Ragdoll.Chest.GetComponent<Rigidbody>().velocity.y, _impaledPlayer.Ragdoll.Chest.GetComponent<Rigidbody>().velocity.z);
+                _impaledPlayer.Ragdoll.Chest.GetComponent<Rigidbody>().velocity = new Vector3(_impaledPlayer.Ragdoll.Chest.GetComponent<Rigidbody>().velocity.x, 0f, _impaledPlayer.Ragdoll.Chest.GetComponent<Rigidbody>().velocity.z);
 
     }
 
@@ -81,11 +81,12 @@ public class StalagmiteTip : MonoBehaviour
 
         rb.isKinematic = true;
         _impaledPlayer = null;
-        // Re-enables collisions with the player's chest and head that a previous impalement turned
-        // off; this assumes a Player exists in the scene.
+        // Re-enables collisions with the player's chest, head and hips that a previous impalement
+        // turned off; this assumes a Player exists in the scene.
         Player player = FindObjectOfType<Player>();
         Physics.IgnoreCollision(player.Ragdoll.Chest.GetComponent<Collider>(), rb.GetComponent<Collider>(), false);
         Physics.IgnoreCollision(player.Ragdoll.Head.GetComponent<Collider>(), rb.GetComponent<Collider>(), false);
+        Physics.IgnoreCollision(player.Ragdoll.Hips.GetComponent<Collider>(), rb.GetComponent<Collider>(), false);
     }
 
     public void Fall()

@@ -12,6 +12,9 @@ public class TextFader : MonoBehaviour
     [SerializeField] float waitTime_off = 1f;
     [SerializeField] bool StartTransparent = true;
 
+    // Counts the enables that started loops; a loop from an earlier one stops.
+    int fadeLoop;
+
 	// Use this for initialization
 	void Start ()
     {
@@ -25,6 +28,8 @@ public class TextFader : MonoBehaviour
     {
         if (StartTransparent)
         {
+            if (!OneShot)
+                fadeLoop++;
             foreach (var t in GetComponentsInChildren<Text>())
             {
                 t.color = new Color(t.color.r, t.color.g, t.color.b, 0f);
@@ -49,12 +54,13 @@ public class TextFader : MonoBehaviour
     {
         float elapsed = 0f;
         float progress = 0f;
+        int loop = fadeLoop;
 
         // Both colors keep the text's RGB; only alpha changes.
         Color transparent = new Color(text.color.r, text.color.g, text.color.b, 0f);
         Color solid = new Color(text.color.r, text.color.g, text.color.b, 1f);   
 
-        while (progress < 1)
+        while (progress < 1 && loop == fadeLoop)
         {
             elapsed += Time.deltaTime;
             progress = elapsed / fadeInTime;
@@ -64,7 +70,7 @@ public class TextFader : MonoBehaviour
 
         elapsed = 0;
         progress = 0;
-        while (progress < 1)
+        while (progress < 1 && loop == fadeLoop)
         {
             elapsed += Time.deltaTime;
             progress = elapsed / waitTime_on;
@@ -73,7 +79,7 @@ public class TextFader : MonoBehaviour
 
         elapsed = 0;
         progress = 0;
-        while (progress < 1)
+        while (progress < 1 && loop == fadeLoop)
         {
             elapsed += Time.deltaTime;
             progress = elapsed / fadeOutTime;
@@ -83,14 +89,14 @@ public class TextFader : MonoBehaviour
 
         elapsed = 0;
         progress = 0;
-        while (progress < 1)
+        while (progress < 1 && loop == fadeLoop)
         {
             elapsed += Time.deltaTime;
             progress = elapsed / waitTime_off;
             yield return 0f;
         }
 
-        if (!OneShot)
+        if (!OneShot && loop == fadeLoop)
             Timing.StartProcess(FadeTextInAndOut(text));
     }
 

@@ -97,6 +97,11 @@ public class FadesAndUITests : SceneTest
         Alphas(4, 0f, texts);
         Alphas(4, 0.5f, texts);
         Assert.Equal(1f, texts[0].color.r);
+        // Turned off and on again, only the new loop fades: the old one would be fading out.
+        fader.gameObject.SetActive(false);
+        fader.gameObject.SetActive(true);
+        Alphas(7, 1f, texts);
+        Alphas(2, 0.5f, texts);
     }
 
     [Fact]

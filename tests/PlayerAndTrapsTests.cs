@@ -103,6 +103,12 @@ public class PlayerAndTrapsTests : SceneTest
         Send(trap, "OnTriggerExit", head);
         Assert.True(side.activeSelf);
         Assert.Equal(1, Count("Spikes plays"));
+        // A collider held through its parent's rigidbody.
+        var crate = Rb(Body(typeof(Rigidbody)));
+        Enter(trap, Child(crate.gameObject, "Lid").AddComponent<BoxCollider>());
+        crate.velocity = V(2f, -3f, 1f);
+        Step(1);
+        Assert.Equal(V(0f, -3f, 1f), crate.velocity);
     }
 
     [Fact]
@@ -143,6 +149,11 @@ public class PlayerAndTrapsTests : SceneTest
         player.Alive = false;
         Send(spring, "OnCollisionStay", hit);
         Assert.Equal(V(0f, 0f, 100f), Rb(chest).velocity);
+        // A collider pushed through its parent's rigidbody.
+        Step(23);
+        var crate = Rb(Body(typeof(Rigidbody)));
+        Send(spring, "OnCollisionStay", new Collision(Child(crate.gameObject, "Lid").AddComponent<BoxCollider>(), Vector3.zero, Vector3.zero));
+        Assert.Equal(V(0f, 0f, 100f), crate.velocity);
     }
 
     [Fact]
@@ -162,7 +173,7 @@ public class PlayerAndTrapsTests : SceneTest
         Assert.Contains("died: Stalagmite", Log);
         Rb(chest).velocity = V(3f, -2f, 1f);
         Step(1);
-        Assert.Equal(V(0f, -2f, 1f), Rb(chest).velocity);
+        Assert.Equal(V(3f, 0f, 1f), Rb(chest).velocity);
         trap.gameObject.SetActive(false);
         trap.gameObject.SetActive(true);
         Enter(trap, Col(player.gameObject));

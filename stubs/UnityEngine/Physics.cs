@@ -25,6 +25,18 @@ namespace UnityEngine
     public class Collider : Component
     {
         public virtual Bounds bounds { get { return new Bounds(transform.position, Vector3.zero); } }
+
+        // The collider's own rigidbody, else the nearest one above it.
+        public Rigidbody attachedRigidbody
+        {
+            get
+            {
+                for (var t = transform; t != null; t = t.parent)
+                    if (t.GetComponent<Rigidbody>() != null)
+                        return t.GetComponent<Rigidbody>();
+                return null;
+            }
+        }
     }
 
     public class BoxCollider : Collider
