@@ -32,8 +32,11 @@ namespace UnityEngine
             get
             {
                 for (var t = transform; t != null; t = t.parent)
-                    if (t.GetComponent<Rigidbody>() != null)
-                        return t.GetComponent<Rigidbody>();
+                {
+                    var body = t.GetComponent<Rigidbody>();
+                    if (body != null)
+                        return body;
+                }
                 return null;
             }
         }
