@@ -85,7 +85,7 @@ public class PlayerRagdoll : MonoBehaviour
             // A bloodCount of zero or less spawns nothing but still resets the cooldown.
             for (int i = 0; i < bloodCount; i++)
             {
-                GameObject blood = Instantiate(BloodPrefab, bleedPosition, Quaternion.identity) as GameObject;
+                Instantiate(BloodPrefab, bleedPosition, Quaternion.identity);
             }
         }
     }
