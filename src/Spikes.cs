@@ -44,7 +44,7 @@ public class Spikes : MonoBehaviour
         soundDelayElapsed += Time.deltaTime;
 
         // This permits the spikes to remain under player weight while impaled
-        Vector3 spikeInverseUp = transform.up;
+        Vector3 spikeUp = transform.up;
         // Velocity is scaled by the spike's up vector each frame: a component whose up-axis value
         // is 0 is cancelled, so a body can't slide along that axis while held. Z is left as it is.
         foreach (var col in ImpaledColliders)
@@ -55,12 +55,12 @@ public class Spikes : MonoBehaviour
             if (player != null)
             {
                 var rb = player.GetComponent<Rigidbody>();
-                rb.velocity = new Vector3(rb.velocity.x * spikeInverseUp.x, rb.velocity.y * spikeInverseUp.y, rb.velocity.z);
+                rb.velocity = new Vector3(rb.velocity.x * spikeUp.x, rb.velocity.y * spikeUp.y, rb.velocity.z);
             }
             else
             {
                 var rb = col.attachedRigidbody;
-                rb.velocity = new Vector3(rb.velocity.x * spikeInverseUp.x, rb.velocity.y * spikeInverseUp.y, rb.velocity.z);
+                rb.velocity = new Vector3(rb.velocity.x * spikeUp.x, rb.velocity.y * spikeUp.y, rb.velocity.z);
             }
         }
     }
@@ -71,7 +71,7 @@ public class Spikes : MonoBehaviour
         var ragdoll = col.transform.root.GetComponentInChildren<PlayerRagdoll>();
 
         // Stop rigid bodies from moving past spikes to counter spikes in spring trap
-        var spikeInverseUp = transform.up;
+        var spikeUp = transform.up;
         // Every rigidbody under the root is damped, so a whole ragdoll stops rather than only the
         // touched limb.
         var rbs = new List<Rigidbody>(col.transform.root.GetComponentsInChildren<Rigidbody>());
@@ -87,7 +87,7 @@ public class Spikes : MonoBehaviour
                 // damage, no sound, and the collider is not recorded.
                 if (rb.GetComponent<ResistSpikes>() != null)
                     return;
-                rb.velocity = new Vector3(rb.velocity.x * spikeInverseUp.x, rb.velocity.y * spikeInverseUp.y, rb.velocity.z);
+                rb.velocity = new Vector3(rb.velocity.x * spikeUp.x, rb.velocity.y * spikeUp.y, rb.velocity.z);
                 rb.angularVelocity = Vector3.zero;
             }
         }
